@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Config;
-using Assets.MachineScene;
 using Assets.Model.Enums;
 using Assets.Scripts.MachineScene;
 using Assets.Services;

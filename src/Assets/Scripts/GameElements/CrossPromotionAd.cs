@@ -1,4 +1,3 @@
-using Assets.Analytics;
 using Assets.Config;
 using Assets.Helpers;
 using Assets.ServerConfig;

@@ -4,6 +4,7 @@ using Assets.Config;
 using Assets.Helpers;
 using Assets.Model.Enums;
 using Assets.Services;
+using ServerConfig = Assets.ServerConfig;
 using System;
 using System.Collections.Generic;
 using System.Linq;

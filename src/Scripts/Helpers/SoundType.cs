@@ -1,0 +1,13 @@
+namespace Assets.Helpers
+{
+    public enum SoundType
+    {
+        WinCounting,
+        Spinning,
+        SmallWin,
+        BonusLoaded,
+        BigWin,
+        Jackpot,
+        StopReel
+    }
+}

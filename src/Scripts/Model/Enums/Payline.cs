@@ -1,0 +1,11 @@
+namespace Assets.Model.Enums
+{
+    public enum Payline
+    {
+        Top,
+        Middle,
+        Bottom,
+        TopCross,
+        BottomCross
+    }
+}

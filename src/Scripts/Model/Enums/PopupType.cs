@@ -1,0 +1,14 @@
+namespace Assets.Model.Enums
+{
+    public enum PopupType
+    {
+        Info,
+        BonusErrorButGiveAnyway,
+        BonusQuestion,
+        BonusNoVideoQuestion,
+        PercentBonusCountdown,
+        BigWin,
+        Jackpot,
+        ExitQuestion
+    }
+}

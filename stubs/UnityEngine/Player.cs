@@ -1,0 +1,155 @@
+// Stand-in for the Unity player on a phone: the player loop and a finger, for the host and the tests alike.
+// Loads the first scene, advances simulated time frame by frame, taps and holds buttons by their object's name
+// (pointer down, pointer up, click; a button that is not active and interactable takes no click), presses back,
+// pauses, resumes and quits the app, and writes the screen as plain text.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace UnityEngine
+{
+    public static class Player
+    {
+        public static bool IsRunning
+        {
+            get { return Engine.running; }
+        }
+
+        public static void Start(string firstScene)
+        {
+            Engine.running = true;
+            Engine.Load(firstScene);
+            Frame();
+        }
+
+        public static void Frame()
+        {
+            if (Engine.running)
+                Engine.Frame();
+        }
+
+        public static void Wait(float seconds)
+        {
+            for (var i = 0; i < Math.Round(seconds / Time.deltaTime) && Engine.running; i++)
+                Engine.Frame();
+        }
+
+        static GameObject Find(string name)
+        {
+            return Engine.Live().FirstOrDefault(o => o.name == name && o.activeInHierarchy &&
+                (o.GetComponent<Selectable>() != null || o.GetComponent<EventTrigger>() != null));
+        }
+
+        static void Pointer(GameObject target, EventTriggerType type)
+        {
+            var trigger = target.GetComponent<EventTrigger>();
+            if (trigger != null && target.activeInHierarchy)
+                Guard(() => trigger.Raise(type));
+        }
+
+        static string Release(GameObject target, string name)
+        {
+            Pointer(target, EventTriggerType.PointerUp);
+            var selectable = target.GetComponent<Selectable>();
+            string result = null;
+            if (selectable != null && selectable.interactable && target.activeInHierarchy)
+                Guard(selectable.Click);
+            else if (selectable != null)
+                result = name + " is not interactable";
+            Frame();
+            return result;
+        }
+
+        /// <summary>Press and release; returns why nothing was clicked, or null.</summary>
+        public static string Tap(string name)
+        {
+            var target = Find(name);
+            if (target == null)
+                return "nothing named " + name + " to tap";
+            Pointer(target, EventTriggerType.PointerDown);
+            return Release(target, name);
+        }
+
+        public static string Hold(string name, float seconds)
+        {
+            var target = Find(name);
+            if (target == null)
+                return "nothing named " + name + " to hold";
+            Pointer(target, EventTriggerType.PointerDown);
+            Wait(seconds);
+            return Release(target, name);
+        }
+
+        public static void Back()
+        {
+            Input.keysDown.Add(KeyCode.Escape);
+            Frame();
+        }
+
+        /// <summary>The app leaves the screen (paused) or comes back to it, as Android tells Unity.</summary>
+        public static void Pause(bool paused)
+        {
+            if (paused)
+            {
+                Engine.SendAll("OnApplicationFocus", false);
+                Engine.SendAll("OnApplicationPause", true);
+            }
+            else
+            {
+                Engine.SendAll("OnApplicationPause", false);
+                Engine.SendAll("OnApplicationFocus", true);
+            }
+            Frame();
+        }
+
+        public static void Quit()
+        {
+            Application.Quit();
+        }
+
+        static void Guard(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+        }
+
+        /// <summary>The active scene, each active text as "name: text" (an image as "name: [sprite]"), and the buttons that can be tapped.</summary>
+        public static string ScreenText()
+        {
+            var screen = new StringBuilder("scene: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + "\n");
+            var shown = new List<GameObject>();
+            foreach (var root in Engine.Roots(Engine.keptScene).Concat(Engine.Roots(Engine.activeScene)))
+                Walk(root, shown);
+            foreach (var go in shown)
+            {
+                var text = go.GetComponent<Text>();
+                var image = go.GetComponent<Image>();
+                if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
+                    screen.AppendLine("  " + go.name + ": " + text.text.Replace("\n", " / "));
+                else if (image != null && image.sprite != null)
+                    screen.AppendLine("  " + go.name + ": [" + image.sprite.name + "]");
+            }
+            var buttons = shown.Where(o => o.GetComponent<Selectable>() != null ? o.GetComponent<Selectable>().interactable : o.GetComponent<EventTrigger>() != null);
+            screen.AppendLine("tap: " + string.Join(" ", buttons.Select(o => "[" + o.name + "]")));
+            return screen.ToString();
+        }
+
+        static void Walk(GameObject go, List<GameObject> shown)
+        {
+            if (!go.activeSelf)
+                return;
+            shown.Add(go);
+            foreach (var child in go.transform.children)
+                Walk(child.gameObject, shown);
+        }
+    }
+}
