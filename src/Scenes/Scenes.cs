@@ -13,6 +13,8 @@ namespace Assets.Scenes
         {
             SceneManager.Register(StartScene.Name, StartScene.Build);
             SceneManager.Register(MainMenuScene.Name, MainMenuScene.Build);
+            SceneManager.Register(MachinePickerScene.Name, MachinePickerScene.Build);
+            SceneManager.Register(MachineSceneScene.Name, MachineSceneScene.Build);
         }
     }
 }

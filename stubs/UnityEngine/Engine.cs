@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): the engine's own state and rules, simulated time.
 // Awake when a component is added to an active object (or at its first activation), OnEnable/OnDisable with activation,
 // Start before the first Update, FixedUpdate every 0.02 s, coroutines after Update and ended when their object is
-// deactivated, scenes swapped at the end of the frame, objects kept across scenes by DontDestroyOnLoad.
+// deactivated (an animation stops too), scenes swapped at the end of the frame, objects kept across scenes by DontDestroyOnLoad.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -94,6 +94,8 @@ namespace UnityEngine
 
         static void Deactivate(GameObject go)
         {
+            foreach (var animation in go.components.OfType<Animation>())
+                animation.Stop();
             foreach (var behaviour in go.components.OfType<MonoBehaviour>().ToList())
             {
                 behaviour.StopAllCoroutines();
