@@ -73,6 +73,25 @@ namespace Tests
             Wait(1);
         }
 
+        /// <summary>Opens the machine from the picker; the test may change the machine before its reels are built.</summary>
+        public void OpenMachine(int machine = 0, Action<MachineConfig> change = null)
+        {
+            Tap("Start");
+            for (var i = 0; i < machine; i++)
+                Tap("ArrowRight");
+            Assert.Null(Player.Tap("Play"));
+            if (change != null)
+                change(GlobalSettings.Instance.CurrentMachineConfig);
+            Wait(1);
+        }
+
+        /// <summary>Taps Spin and waits for the reels to stop.</summary>
+        public void Spin()
+        {
+            Assert.Null(Player.Tap("Spin"));
+            Wait(4);
+        }
+
         public void Back()
         {
             Player.Back();

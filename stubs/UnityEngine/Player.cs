@@ -57,7 +57,7 @@ namespace UnityEngine
             string result = null;
             if (selectable != null && selectable.interactable && target.activeInHierarchy)
                 Guard(selectable.Click);
-            else if (selectable != null)
+            else if (target.GetComponent<EventTrigger>() == null)
                 result = name + " is not interactable";
             Frame();
             return result;

@@ -353,6 +353,7 @@ public class GuiManager : MonoBehaviour
         else
         {
             _totalBalance -= _totalBet;
+            Settings.Save("TotalBalance", _totalBalance);
             _totalBalanceDisplay = _totalBalance;
             UpdateBalance();
 
