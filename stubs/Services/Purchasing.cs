@@ -9,9 +9,7 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType
     {
-        Consumable,
-        NonConsumable,
-        Subscription
+        Consumable
     }
 
     public enum InitializationFailureReason
@@ -29,7 +27,6 @@ namespace UnityEngine.Purchasing
         SignatureInvalid,
         UserCancelled,
         PaymentDeclined,
-        DuplicateTransaction,
         Unknown
     }
 
@@ -88,7 +85,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.Add(new ProductDefinition { id = id, storeSpecificId = id, type = type });
+            products.Add(new ProductDefinition { id = id, storeSpecificId = id });
             return this;
         }
     }
@@ -97,14 +94,12 @@ namespace UnityEngine.Purchasing
     {
         public string id { get; internal set; }
         public string storeSpecificId { get; internal set; }
-        public ProductType type { get; internal set; }
     }
 
     public class ProductMetadata
     {
         public string localizedPriceString { get; internal set; }
         public decimal localizedPrice { get; internal set; }
-        public string isoCurrencyCode { get; internal set; }
     }
 
     public class Product
@@ -168,8 +163,7 @@ namespace UnityEngine.Purchasing
                     metadata = new ProductMetadata
                     {
                         localizedPrice = Catalogue[d.id.Split('.').Last()],
-                        localizedPriceString = "$" + Catalogue[d.id.Split('.').Last()].ToString(System.Globalization.CultureInfo.InvariantCulture),
-                        isoCurrencyCode = "USD"
+                        localizedPriceString = "$" + Catalogue[d.id.Split('.').Last()].ToString(System.Globalization.CultureInfo.InvariantCulture)
                     }
                 }).ToArray()
             };

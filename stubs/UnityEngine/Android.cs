@@ -88,7 +88,7 @@ namespace UnityEngine
         }
     }
 
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         internal string type;
 
@@ -131,10 +131,6 @@ namespace UnityEngine
         public T GetStatic<T>(string fieldName)
         {
             return Call<T>(fieldName);
-        }
-
-        public void Dispose()
-        {
         }
     }
 

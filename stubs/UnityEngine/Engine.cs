@@ -26,7 +26,6 @@ namespace UnityEngine
         internal static SceneData activeScene = new SceneData { name = string.Empty };
         internal static SceneData keptScene = new SceneData { name = "DontDestroyOnLoad" };
         internal static string pendingScene;
-        internal static List<GameObject> toDestroy = new List<GameObject>();
         internal static bool loading;
         internal static bool running;
         internal static int frame;
@@ -178,12 +177,6 @@ namespace UnityEngine
             while (root.parent != null)
                 root = root.parent;
             SetScene(root.gameObject, keptScene);
-        }
-
-        internal static void Destroy(Object target)
-        {
-            var go = target as GameObject ?? ((Component)target).gameObject;
-            toDestroy.Add(go);
         }
 
         static void DestroyTree(GameObject go)
@@ -386,9 +379,6 @@ namespace UnityEngine
 
         static void EndOfFrame()
         {
-            foreach (var go in toDestroy.ToList())
-                DestroyTree(go);
-            toDestroy.Clear();
             if (pendingScene == null)
                 return;
             var scene = pendingScene;

@@ -37,11 +37,9 @@ namespace UnityEngine
     {
         public Rect rect { get; private set; }
 
-        public Texture2D texture { get; private set; }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, name = texture.name };
+            return new Sprite { rect = rect, name = texture.name };
         }
     }
 
@@ -214,7 +212,6 @@ namespace UnityEngine
 
         public AudioClip clip;
         public bool mute;
-        public bool loop;
 
         public bool isPlaying
         {
@@ -249,10 +246,7 @@ namespace UnityEngine
                 return;
             _time += Time.deltaTime;
             if (_time >= clip.length)
-            {
-                _time = 0;
-                _playing = loop;
-            }
+                _playing = false;
         }
     }
 
@@ -262,16 +256,12 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-
         public void Play()
         {
-            isPlaying = true;
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
     }
 
@@ -348,11 +338,6 @@ namespace UnityEngine
         public string text { get; private set; }
 
         public byte[] bytes { get; private set; }
-
-        public bool isDone
-        {
-            get { return true; }
-        }
 
         public Texture2D texture
         {

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): objects, game objects, components and transforms.
 // Not the engine: only the members the game calls, with the rules the game leans on.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -26,11 +25,6 @@ namespace UnityEngine
         public static Object Instantiate(Object original)
         {
             return Engine.Instantiate(original);
-        }
-
-        public static void Destroy(Object obj)
-        {
-            Engine.Destroy(obj);
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -155,10 +149,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public SceneManagement.Scene scene
-        {
-            get { return new SceneManagement.Scene(sceneData); }
-        }
     }
 
     public class Component : Object
@@ -233,7 +223,7 @@ namespace UnityEngine
         }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal List<Transform> children = new List<Transform>();
         Transform _parent;
@@ -253,16 +243,6 @@ namespace UnityEngine
             set { localPosition = _parent == null ? value : value - _parent.position; }
         }
 
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
         public void SetParent(Transform p)
         {
             SetParent(p, true);
@@ -274,11 +254,6 @@ namespace UnityEngine
             Engine.Reparent(this, p, () => _parent = p);
             if (worldPositionStays)
                 position = world;
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return children.ToList().GetEnumerator();
         }
     }
 

@@ -20,11 +20,6 @@ namespace UnityEngine.Events
             _listeners.Add(call);
         }
 
-        public void RemoveAllListeners()
-        {
-            _listeners.Clear();
-        }
-
         public void Invoke()
         {
             foreach (var listener in _listeners.ToList())
@@ -59,11 +54,8 @@ namespace UnityEngine.EventSystems
 
     public enum EventTriggerType
     {
-        PointerEnter = 0,
-        PointerExit = 1,
         PointerDown = 2,
-        PointerUp = 3,
-        PointerClick = 4
+        PointerUp = 3
     }
 
     public class EventTrigger : Behaviour
@@ -74,7 +66,7 @@ namespace UnityEngine.EventSystems
 
         public class Entry
         {
-            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public EventTriggerType eventID;
             public TriggerEvent callback = new TriggerEvent();
         }
 
@@ -126,9 +118,7 @@ namespace UnityEngine.UI
 
     public struct SpriteState
     {
-        public Sprite highlightedSprite;
         public Sprite pressedSprite;
-        public Sprite disabledSprite;
     }
 
     public class Selectable : Behaviour
@@ -162,14 +152,6 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable
     {
-        public bool isOn;
-        public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
-
-        internal override void Click()
-        {
-            isOn = !isOn;
-            onValueChanged.Invoke(isOn);
-        }
     }
 
     public class GridLayoutGroup : Behaviour

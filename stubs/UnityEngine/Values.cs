@@ -13,11 +13,6 @@ namespace UnityEngine
             this.y = y;
         }
 
-        public static Vector2 zero
-        {
-            get { return new Vector2(0, 0); }
-        }
-
         public static implicit operator Vector3(Vector2 v)
         {
             return new Vector3(v.x, v.y, 0);
@@ -145,11 +140,6 @@ namespace UnityEngine
         public static int Range(int min, int max)
         {
             return max <= min ? min : _random.Next(min, max);
-        }
-
-        public static float Range(float min, float max)
-        {
-            return min + (float)_random.NextDouble() * (max - min);
         }
 
         public static float value
