@@ -54,6 +54,8 @@ static class Program
 
         Scenes.Register();
         Player.Start(Scenes.First);
+        // the first scene loads the art and hands over to the main menu
+        Player.Wait(1);
         Console.WriteLine(Player.ScreenText());
         string line;
         while (Player.IsRunning && (line = Console.ReadLine()) != null)
