@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using static Assets.Scenes.SceneKit;
 
 namespace Assets.Scenes
@@ -33,9 +34,9 @@ namespace Assets.Scenes
             var prefabs = Create("Prefabs", null, false);
             var machine = Add<MachineProperties>("Machine", prefabs);
             var go = machine.gameObject;
-            machine.TypeImage = Add<UnityEngine.UI.Image>("MachineType", go);
-            machine.SymbolsImage = Add<UnityEngine.UI.Image>("MachineSymbols", go);
-            machine.LockedImage = Add<UnityEngine.UI.Image>("MachineLocked", go);
+            machine.TypeImage = Add<Image>("MachineType", go);
+            machine.SymbolsImage = Add<Image>("MachineSymbols", go);
+            machine.LockedImage = Add<Image>("MachineLocked", go);
             machine.PriceText = CreateText("Price", go);
             machine.UnlockButton = CreateButton("Unlock", go, null).gameObject;
             machine.UnlockButton.tag = "MachineImageUnlockButton";
