@@ -16,10 +16,7 @@ namespace Assets.Scenes
 
         public static void Build()
         {
-            var background = Add<SpriteRenderer>("Background");
-            var initializeScene = background.gameObject.AddComponent<InitializeScene>();
-            initializeScene.Sprites = new[] { background };
-            initializeScene.Images = new Image[0];
+            CreateBackground();
 
             // the store is asked for first, as the shop's items fill themselves when they first open
             var purchaseManager = Add<PurchaseManager>("PurchaseManager");

@@ -13,10 +13,7 @@ namespace Assets.Scenes
 
         public static void Build()
         {
-            var background = Add<SpriteRenderer>("Background");
-            var initializeScene = background.gameObject.AddComponent<InitializeScene>();
-            initializeScene.Sprites = new[] { background };
-            initializeScene.Images = new Image[0];
+            CreateBackground();
 
             var mainMenu = Add<MainMenu>("MainMenu");
             var root = mainMenu.gameObject;

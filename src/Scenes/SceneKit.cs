@@ -77,6 +77,17 @@ namespace Assets.Scenes
         }
 
         /// <summary>
+        /// The scene's background, fitted to the screen's height ratio.
+        /// </summary>
+        public static void CreateBackground()
+        {
+            var background = Add<SpriteRenderer>("Background");
+            var initializeScene = background.gameObject.AddComponent<InitializeScene>();
+            initializeScene.Sprites = new[] { background };
+            initializeScene.Images = new Image[0];
+        }
+
+        /// <summary>
         /// The dark overlay shown behind the popups.
         /// </summary>
         public static GameObject CreateOverlay(GameObject parent)
