@@ -30,6 +30,11 @@ namespace Tests
                 Assert.Equal("720x1440", device["Resolution"]);
                 Assert.Equal("Google Play", device["Store"]);
                 Assert.Equal("MainMenu", Analytics.Events.Last(e => e.Key == "SceneLoad").Value["SceneName"]);
+
+                var userId = Analytics.UserId;
+                Assert.NotNull(userId);
+                phone.Start();
+                Assert.Equal(userId, Analytics.UserId);
             }
 
             using (var phone = new Phone { Store = AndroidStore.AmazonUnderground }.Start())

@@ -16,6 +16,9 @@ namespace UnityEngine.Analytics
         /// <summary>Stand-in: the events sent, in order.</summary>
         public static List<KeyValuePair<string, IDictionary<string, object>>> Events = new List<KeyValuePair<string, IDictionary<string, object>>>();
 
+        /// <summary>Stand-in: the user id set last.</summary>
+        public static string UserId;
+
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             var data = eventData ?? new Dictionary<string, object>();
@@ -26,6 +29,7 @@ namespace UnityEngine.Analytics
 
         public static AnalyticsResult SetUserId(string userId)
         {
+            UserId = userId;
             Console.WriteLine("analytics: SetUserId " + userId);
             return AnalyticsResult.Ok;
         }

@@ -103,6 +103,7 @@ public class GameInitialization : MonoBehaviour
     {
         string userIdName = "UserId";
         Guid guid = Guid.NewGuid();
+        Settings.Save<string>(userIdName, Settings.Load<string>(userIdName, guid.ToString()));
         Analytics.SetUserId(Settings.Load<string>(userIdName, guid.ToString()));
 
         string osSdk = string.Empty;
