@@ -136,6 +136,7 @@ namespace Tests
                 Assert.Equal("$0.99", phone.Text("Coins1000Price"));
                 Assert.Equal("8400 (+20%)", phone.Text("Coins7000Amount"));
                 Assert.Equal("108% more", phone.Text("Coins7000More"));
+                Assert.Equal("20000 (was 15000)", phone.Text("Coins15000Amount"));
                 Assert.Equal("60000 (+10000)", phone.Text("Coins50000Amount"));
                 phone.Tap("Coins1000Buy");
                 Assert.Equal("Error: Payment was declined.", phone.Text("CoinsShopLog"));

@@ -101,6 +101,25 @@ namespace Tests
                 Assert.Equal(0, Settings.Load("SpinsWithoutTier1Win", -1));
                 Assert.Equal(20, Settings.Load("SpinsWithoutTier1WinLimit", 0));
             }
+
+            // past the last fixed limit, the next one is drawn from 20, 30 and 40
+            var limits = new HashSet<int>();
+            for (var seed = 1; seed <= 6; seed++)
+            {
+                using (var phone = new Phone { Seed = seed }.Start(() =>
+                {
+                    Settings.Save("SpinsWithoutTier1WinLimit", 40);
+                    Settings.Save("SpinsWithoutTier1Win", 49);
+                }))
+                {
+                    phone.OpenMachine();
+                    phone.Spin();
+                    Assert.Equal(0, Settings.Load("SpinsWithoutTier1Win", -1));
+                    limits.Add(Settings.Load("SpinsWithoutTier1WinLimit", 0));
+                }
+            }
+            Assert.Subset(new HashSet<int> { 20, 30, 40 }, limits);
+            Assert.True(limits.Count > 1);
         }
 
         [Fact]

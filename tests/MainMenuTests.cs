@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using AppodealAds.Unity.Api;
 using Assets.Config;
@@ -219,14 +220,27 @@ namespace Tests
         }
 
         [Fact]
-        public void WithoutTheServerConfigTheExitDialogHasNoPromotedApp()
+        public void WithoutAReadableServerConfigTheExitDialogHasNoPromotedApp()
         {
-            using (var phone = new Phone { ConfigUrl = "http://config.invalid/slots.xml" }.Start())
+            var broken = Path.Combine(Path.GetTempPath(), "slots-broken-" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(broken, "<config><ads>");
+            try
             {
-                phone.Back();
-                Assert.Equal("Do you really want to leave?", phone.Text("ExitText"));
-                Assert.False(phone.CanTap("TryPromotedApp"));
-                Assert.False(Assets.ServerConfig.IapsConfig.Instance.IapsEnabled);
+                foreach (var config in new[] { "http://config.invalid/slots.xml", new Uri(broken).AbsoluteUri })
+                {
+                    using (var phone = new Phone { ConfigUrl = config }.Start())
+                    {
+                        Assert.False(Assets.ServerConfig.Ads.Instance.IsInitialized);
+                        phone.Back();
+                        Assert.Equal("Do you really want to leave?", phone.Text("ExitText"));
+                        Assert.False(phone.CanTap("TryPromotedApp"));
+                        Assert.False(Assets.ServerConfig.IapsConfig.Instance.IapsEnabled);
+                    }
+                }
+            }
+            finally
+            {
+                File.Delete(broken);
             }
         }
 

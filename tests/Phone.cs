@@ -25,10 +25,14 @@ namespace Tests
         public bool AdFill = true;
         public string ConfigUrl = new Uri(Path.Combine(AppContext.BaseDirectory, "ServerConfig", "config.xml")).AbsoluteUri;
         public int Seed = 7;
+        bool _started;
 
         /// <summary>Starts the game from its first scene and waits until the main menu is up.</summary>
         public Phone Start(Action beforeStart = null)
         {
+            if (_started)
+                Assert.Empty(Debug.Errors);
+            _started = true;
             foreach (var assembly in new[] { typeof(Player).Assembly, typeof(GlobalSettings).Assembly })
             {
                 foreach (var type in assembly.GetTypes().Where(t => !t.Name.Contains('<') && !t.ContainsGenericParameters))

@@ -6,21 +6,11 @@ namespace AssetBundles
 {
     public abstract class AssetBundleLoadOperation : IEnumerator
     {
-        public object Current
-        {
-            get { return null; }
-        }
+        public abstract object Current { get; }
 
-        public bool MoveNext()
-        {
-            return !IsDone();
-        }
+        public abstract bool MoveNext();
 
-        public void Reset()
-        {
-        }
-
-        public abstract bool IsDone();
+        public abstract void Reset();
     }
 
     public class AssetBundleManager

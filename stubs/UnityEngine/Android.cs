@@ -10,18 +10,14 @@ namespace UnityEngine
 {
     public static class AndroidDevice
     {
-        public static string Manufacturer = "samsung", Model = "SM-G930F", Device = "herolte", Brand = "samsung", Board = "universal8890";
+        public static string Device = "herolte";
         public static string Release = "7.0";
         public static int SdkInt = 24;
         public static int MemoryMb = 3072;
-        public static float Density = 3f;
-        public static string PackageName = "com.velrezo.slotslucky7";
-        public static string VersionName = "1.0";
-        public static int VersionCode = 1;
         public static string Language = Locale(0, "en");
         public static string Country = Locale(1, string.Empty);
-        public static double Latitude, Longitude;
-        public static string PositionCountry;
+        internal static double Latitude, Longitude;
+        internal static string PositionCountry;
 
         /// <summary>Calls made to the game's Android plugin, as printed.</summary>
         public static List<string> PluginCalls = new List<string>();
@@ -46,28 +42,28 @@ namespace UnityEngine
             {
                 case "com.unity3d.player.UnityPlayer.currentActivity": return new AndroidJavaObject("activity");
                 case "activity.getResources": return new AndroidJavaObject("resources");
-                case "activity.getPackageName": return PackageName;
+                case "activity.getPackageName": return "com.velrezo.slotslucky7";
                 case "activity.getPackageManager": return new AndroidJavaObject("packageManager");
                 case "packageManager.getPackageInfo": return new AndroidJavaObject("packageInfo");
-                case "packageInfo.versionName": return VersionName;
-                case "packageInfo.versionCode": return VersionCode;
+                case "packageInfo.versionName": return "1.0";
+                case "packageInfo.versionCode": return 1;
                 case "resources.getDisplayMetrics": return new AndroidJavaObject("metrics");
                 case "resources.getConfiguration": return new AndroidJavaObject("configuration");
-                case "metrics.density": return Density;
-                case "metrics.densityDpi": return (int)(Density * 160);
+                case "metrics.density": return 3f;
+                case "metrics.densityDpi": return 480;
                 case "metrics.widthPixels": return Screen.width;
                 case "metrics.heightPixels": return Screen.height;
-                case "configuration.screenWidthDp": return (int)(Screen.width / Density);
-                case "configuration.screenHeightDp": return (int)(Screen.height / Density);
+                case "configuration.screenWidthDp": return Screen.width / 3;
+                case "configuration.screenHeightDp": return Screen.height / 3;
                 case "configuration.locale":
                 case "java.util.Locale.getDefault": return new AndroidJavaObject("locale");
                 case "locale.getLanguage": return Language;
                 case "locale.getCountry": return Country;
-                case "android.os.Build.MANUFACTURER": return Manufacturer;
-                case "android.os.Build.MODEL": return Model;
+                case "android.os.Build.MANUFACTURER": return "samsung";
+                case "android.os.Build.MODEL": return "SM-G930F";
                 case "android.os.Build.DEVICE": return Device;
-                case "android.os.Build.BRAND": return Brand;
-                case "android.os.Build.BOARD": return Board;
+                case "android.os.Build.BRAND": return "samsung";
+                case "android.os.Build.BOARD": return "universal8890";
                 case "android.os.Build$VERSION.SDK_INT": return SdkInt;
                 case "android.location.Geocoder.getFromLocation":
                     if (PositionCountry == null || Math.Abs(Convert.ToDouble(args[0]) - Latitude) > 1e-3 || Math.Abs(Convert.ToDouble(args[1]) - Longitude) > 1e-3)
@@ -106,11 +102,6 @@ namespace UnityEngine
         {
             var value = AndroidDevice.Answer(type, methodName, args);
             return value is T ? (T)value : As<T>(value);
-        }
-
-        public void Call(string methodName, params object[] args)
-        {
-            AndroidDevice.Answer(type, methodName, args);
         }
 
         public T Get<T>(string fieldName)

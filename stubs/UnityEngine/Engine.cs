@@ -69,7 +69,7 @@ namespace UnityEngine
                 behaviour.awoken = true;
                 Send(behaviour, "Awake");
             }
-            if (behaviour.gameObject.activeInHierarchy && behaviour.enabled && !behaviour.enableSent)
+            if (behaviour.gameObject.activeInHierarchy && !behaviour.enableSent)
             {
                 behaviour.enableSent = true;
                 Send(behaviour, "OnEnable");
@@ -129,23 +129,6 @@ namespace UnityEngine
             var wasActive = go.activeInHierarchy;
             go.active = value;
             Transition(go, wasActive);
-        }
-
-        internal static void EnabledChanged(Behaviour component)
-        {
-            var behaviour = component as MonoBehaviour;
-            if (behaviour == null || !behaviour.awoken || loading || !behaviour.gameObject.activeInHierarchy)
-                return;
-            if (behaviour.enabled && !behaviour.enableSent)
-            {
-                behaviour.enableSent = true;
-                Send(behaviour, "OnEnable");
-            }
-            else if (!behaviour.enabled && behaviour.enableSent)
-            {
-                behaviour.enableSent = false;
-                Send(behaviour, "OnDisable");
-            }
         }
 
         internal static void Reparent(Transform t, Transform parent, Action setParent)

@@ -114,7 +114,7 @@ namespace UnityEngine
             get { return curves.Values.Select(c => c.keys.Last().time).DefaultIfEmpty(0).Max(); }
         }
 
-        /// <summary>Only the transform's own localScale and localPosition are animated here.</summary>
+        /// <summary>Only the transform's own localScale is animated here.</summary>
         public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
         {
             curves[propertyName] = curve;
@@ -125,15 +125,11 @@ namespace UnityEngine
             foreach (var curve in curves)
             {
                 var value = curve.Value.Evaluate(time);
-                var parts = curve.Key.Split('.');
-                var vector = parts[0] == "localScale" ? transform.localScale : transform.localPosition;
-                if (parts[1] == "x") vector.x = value;
-                else if (parts[1] == "y") vector.y = value;
+                var vector = transform.localScale;
+                if (curve.Key == "localScale.x") vector.x = value;
+                else if (curve.Key == "localScale.y") vector.y = value;
                 else vector.z = value;
-                if (parts[0] == "localScale")
-                    transform.localScale = vector;
-                else
-                    transform.localPosition = vector;
+                transform.localScale = vector;
             }
         }
     }

@@ -12,19 +12,9 @@ namespace UnityEngine
 
         public virtual string name { get; set; }
 
-        public override string ToString()
-        {
-            return name;
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Engine.Instantiate(original);
-        }
-
-        public static Object Instantiate(Object original)
-        {
-            return Engine.Instantiate(original);
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -53,10 +43,6 @@ namespace UnityEngine
         internal List<Component> components = new List<Component>();
         internal bool active = true;
         internal SceneData sceneData;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name)
         {
@@ -93,12 +79,7 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component
         {
-            return (T)AddComponent(typeof(T));
-        }
-
-        public Component AddComponent(Type componentType)
-        {
-            var component = (Component)Activator.CreateInstance(componentType);
+            var component = Activator.CreateInstance<T>();
             Attach(component);
             Engine.Added(component);
             return component;
@@ -205,21 +186,9 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        bool _enabled = true;
-
-        public bool enabled
-        {
-            get { return _enabled; }
-            set
-            {
-                _enabled = value;
-                Engine.EnabledChanged(this);
-            }
-        }
-
         public bool isActiveAndEnabled
         {
-            get { return _enabled && gameObject.activeInHierarchy; }
+            get { return gameObject.activeInHierarchy; }
         }
     }
 

@@ -133,7 +133,7 @@ namespace UnityEngine
             {
                 var text = go.GetComponent<Text>();
                 var image = go.GetComponent<Image>();
-                if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
+                if (text != null && !string.IsNullOrEmpty(text.text))
                     screen.AppendLine("  " + go.name + ": " + text.text.Replace("\n", " / "));
                 else if (image != null && image.sprite != null)
                     screen.AppendLine("  " + go.name + ": [" + image.sprite.name + "]");

@@ -97,16 +97,16 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text = string.Empty;
-        public int fontSize = 14;
 
+        /// <summary>Stand-in: a 14-point font's width and height.</summary>
         public float preferredWidth
         {
-            get { return text.Split('\n').Max(l => l.Length) * fontSize * 0.6f; }
+            get { return text.Split('\n').Max(l => l.Length) * 8.4f; }
         }
 
         public float preferredHeight
         {
-            get { return text.Split('\n').Length * fontSize * 1.2f; }
+            get { return text.Split('\n').Length * 16.8f; }
         }
     }
 

@@ -13,15 +13,6 @@ namespace UnityEngine
             this.y = y;
         }
 
-        public static implicit operator Vector3(Vector2 v)
-        {
-            return new Vector3(v.x, v.y, 0);
-        }
-
-        public override string ToString()
-        {
-            return string.Format("({0}, {1})", x, y);
-        }
     }
 
     public struct Vector3
@@ -59,21 +50,11 @@ namespace UnityEngine
         {
             return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         }
-
-        public override string ToString()
-        {
-            return string.Format("({0}, {1}, {2})", x, y, z);
-        }
     }
 
     public struct Color
     {
         public float r, g, b, a;
-
-        public Color(float r, float g, float b)
-            : this(r, g, b, 1)
-        {
-        }
 
         public Color(float r, float g, float b, float a)
         {
@@ -150,7 +131,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
         Escape = 27
     }
 }

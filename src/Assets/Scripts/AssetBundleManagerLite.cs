@@ -20,11 +20,7 @@ public static class AssetBundleManagerLite
         _variant = variant;
         foreach (var bundle in bundles)
         {
-            var assetBundle = AssetBundle.LoadFromFile(Application.streamingAssetsPath + path + bundle);
-            if (assetBundle != null)
-            {
-                _bundles[WithoutVariant(bundle)] = assetBundle;
-            }
+            _bundles[WithoutVariant(bundle)] = AssetBundle.LoadFromFile(Application.streamingAssetsPath + path + bundle);
             yield return null;
         }
     }
@@ -34,7 +30,7 @@ public static class AssetBundleManagerLite
     /// </summary>
     public static float VariantWidth
     {
-        get { return string.IsNullOrEmpty(_variant) ? Assets.Config.GlobalSettings.Instance.DesignWidth : float.Parse(_variant.TrimEnd('p')); }
+        get { return float.Parse(_variant.TrimEnd('p')); }
     }
 
     public static T LoadAsset<T>(string bundle, string name) where T : Object
