@@ -36,6 +36,7 @@ namespace Tests
                 phone.Wait(5);
                 Assert.Equal("2", phone.Text("WinValue"));
                 Assert.Equal("1000", phone.Text("BalanceValue"));
+                Assert.Contains("  ReelCenter: [cherry] [cherry] [cherry]\n", phone.Screen);
 
                 // any bars, on five lines
                 phone.Start();
@@ -59,6 +60,7 @@ namespace Tests
                 Assert.Equal(1000 - 1 + 200, phone.Balance);
                 phone.Wait(6);
                 Assert.Equal("2 0 0", phone.Text("BigWinText"));
+                Assert.Equal("Overlay covers Spin", Player.Tap("Spin"));
                 phone.Tap("BigWinOk");
                 Assert.Null(phone.Text("BigWinText"));
             }
@@ -279,6 +281,7 @@ namespace Tests
                 Assert.Equal(1, ads.Single(e => (string)e["Type"] == "Request")["Count"]);
                 Assert.Equal("Failed to load", ads.Single(e => (string)e["Type"] == "Error")["Message"]);
 
+                phone.Tap("FreeCoinsClose");
                 phone.OpenMachine();
                 phone.Back();
                 Assert.Equal("\n\nExit to menu?", phone.Text("PopupTitle"));
@@ -301,6 +304,7 @@ namespace Tests
                 phone.Back();
                 Assert.StartsWith("scene: MainMenu", phone.Screen);
 
+                phone.Tap("FreeCoinsClose");
                 phone.OpenMachine();
                 phone.Tap("TopLeft");
                 phone.Back();

@@ -310,6 +310,7 @@ namespace Tests
                 Assert.True(Appodeal.BannerShown);
                 phone.Back();
                 Assert.False(Appodeal.BannerShown);
+                phone.Tap("FreeCoinsClose");
                 phone.Tap("Start");
                 phone.Tap("Play");
                 Assert.False(Appodeal.BannerShown);

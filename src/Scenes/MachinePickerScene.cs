@@ -23,7 +23,8 @@ namespace Assets.Scenes
             picker.JackpotValue = CreateText("Jackpot", root);
             picker.UnlockedHeader = Blank("unlocked_header");
             picker.OopsHeader = Blank("oops_header");
-            picker.Popup = CreateMessagePopup("Popup", root, CreateOverlay(root), false);
+            // the picker moves its popup above the machines it adds: the popup holds its overlay
+            picker.Popup = CreateMessagePopup("Popup", root, null, false);
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using Assets.Config;
 using Assets.Scripts.IAP;
 using Assets.Scripts.MachineScene;
 using UnityEngine;
@@ -114,6 +115,12 @@ namespace Assets.Scenes
             var reel = Add<Reel>(name, parent);
             reel.ReelIndex = index;
             reel.transform.localPosition = new Vector3((index - 1) * 3f, 0);
+
+            // the window the reel is seen through: three fields, from the reel's bottom up
+            var field = GlobalSettings.Instance.CurrentMachineConfig.ReelFieldSize;
+            var window = Add<SpriteMask>(name + "Window", reel.gameObject);
+            window.sprite = Sprite.Create(new Texture2D(field, field * 3) { name = "reel_window" }, new Rect(0, 0, field, field * 3), new Vector2(0.5f, 0.5f));
+            window.transform.localPosition = new Vector3(0, field * 1.5f / GlobalSettings.Instance.DesignPixelsPerUnit);
             return reel;
         }
 

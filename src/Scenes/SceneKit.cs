@@ -88,19 +88,24 @@ namespace Assets.Scenes
         }
 
         /// <summary>
-        /// The dark overlay shown behind the popups.
+        /// The dark overlay shown behind the popups: it covers the screen and takes the touches for what is drawn before it.
         /// </summary>
         public static GameObject CreateOverlay(GameObject parent)
         {
             var overlay = Create("Overlay", parent, false);
-            overlay.AddComponent<Image>().color = new Color(0, 0, 0, 0);
+            var image = overlay.AddComponent<Image>();
+            image.color = new Color(0, 0, 0, 0);
+            image.rectTransform.sizeDelta = new Vector2(Screen.width, Screen.height);
             return overlay;
         }
 
+        /// <summary>
+        /// A popup behind the overlay given, or else one that holds its own overlay, as its first child.
+        /// </summary>
         public static T CreatePopup<T>(string name, GameObject parent, GameObject overlay) where T : PopupBase
         {
             var popup = Add<T>(name, parent);
-            popup.Overlay = overlay;
+            popup.Overlay = overlay ?? CreateOverlay(popup.gameObject);
             return popup;
         }
 

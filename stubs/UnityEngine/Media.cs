@@ -65,6 +65,19 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Stand-in: the sprites of its parent's other children are seen only inside it (as with VisibleInsideMask).</summary>
+    public class SpriteMask : Renderer
+    {
+        public Sprite sprite;
+
+        /// <summary>Whether the sprite's centre is inside the mask (100 pixels a unit, as SpriteRenderer.bounds).</summary>
+        internal bool Shows(SpriteRenderer renderer)
+        {
+            var offset = renderer.transform.position - transform.position;
+            return Math.Abs(offset.x) < sprite.rect.width / 200f * transform.localScale.x && Math.Abs(offset.y) < sprite.rect.height / 200f * transform.localScale.y;
+        }
+    }
+
     public struct Keyframe
     {
         public float time;

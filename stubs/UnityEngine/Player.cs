@@ -1,7 +1,7 @@
 // Stand-in for the Unity player on a phone: the player loop and a finger, for the host and the tests alike.
 // Loads the first scene, advances simulated time frame by frame, taps and holds buttons by their object's name
-// (pointer down, pointer up, click; a button that is not active and interactable takes no click), presses back,
-// pauses, resumes and quits the app, and writes the screen as plain text.
+// (pointer down, pointer up, click; a button that is not active and interactable takes no click, nor one drawn before
+// an overlay that covers the screen), presses back, pauses, resumes and quits the app, and writes the screen as plain text.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,10 +37,27 @@ namespace UnityEngine
                 Engine.Frame();
         }
 
-        static GameObject Find(string name)
+        /// <summary>The button of that name that a touch reaches; else why none does.</summary>
+        static string Find(string name, out GameObject target)
         {
-            return Engine.Live().FirstOrDefault(o => o.name == name && o.activeInHierarchy &&
-                (o.GetComponent<Selectable>() != null || o.GetComponent<EventTrigger>() != null));
+            int covered;
+            var drawn = Drawn(out covered);
+            var named = drawn.Where(o => o.name == name && (o.GetComponent<Selectable>() != null || o.GetComponent<EventTrigger>() != null)).ToList();
+            target = named.FirstOrDefault(o => drawn.IndexOf(o) > covered);
+            if (target != null)
+                return null;
+            return named.Count == 0 ? "nothing named " + name + " to tap" : drawn[covered].name + " covers " + name;
+        }
+
+        /// <summary>What is drawn, in order (the later on top), and the index of the last overlay that covers the screen (-1 for none).</summary>
+        static List<GameObject> Drawn(out int covered)
+        {
+            var drawn = new List<GameObject>();
+            foreach (var root in Engine.Roots(Engine.keptScene).Concat(Engine.Roots(Engine.activeScene)))
+                Walk(root, drawn);
+            covered = drawn.FindLastIndex(o => o.GetComponent<Image>() != null &&
+                o.GetComponent<Image>().rectTransform.sizeDelta.x >= Screen.width && o.GetComponent<Image>().rectTransform.sizeDelta.y >= Screen.height);
+            return drawn;
         }
 
         static void Pointer(GameObject target, EventTriggerType type)
@@ -66,18 +83,20 @@ namespace UnityEngine
         /// <summary>Press and release; returns why nothing was clicked, or null.</summary>
         public static string Tap(string name)
         {
-            var target = Find(name);
+            GameObject target;
+            var missed = Find(name, out target);
             if (target == null)
-                return "nothing named " + name + " to tap";
+                return missed;
             Pointer(target, EventTriggerType.PointerDown);
             return Release(target, name);
         }
 
         public static string Hold(string name, float seconds)
         {
-            var target = Find(name);
+            GameObject target;
+            var missed = Find(name, out target);
             if (target == null)
-                return "nothing named " + name + " to hold";
+                return missed;
             Pointer(target, EventTriggerType.PointerDown);
             Wait(seconds);
             return Release(target, name);
@@ -122,23 +141,36 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The active scene, each active text as "name: text" (an image as "name: [sprite]"), and the buttons that can be tapped.</summary>
+        /// <summary>
+        /// The active scene; each active text as "name: text" (an image as "name: [sprite]"); the sprites: a window (an
+        /// object with a SpriteMask) as "name: [sprite] ...", those of its children inside the mask, top to bottom; the
+        /// other objects with sprites by the sprite each shows on top, as "names: [sprite]"; and the buttons that can be tapped.
+        /// </summary>
         public static string ScreenText()
         {
             var screen = new StringBuilder("scene: " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + "\n");
-            var shown = new List<GameObject>();
-            foreach (var root in Engine.Roots(Engine.keptScene).Concat(Engine.Roots(Engine.activeScene)))
-                Walk(root, shown);
+            int covered;
+            var shown = Drawn(out covered);
             foreach (var go in shown)
             {
                 var text = go.GetComponent<Text>();
                 var image = go.GetComponent<Image>();
-                if (text != null && !string.IsNullOrEmpty(text.text))
-                    screen.AppendLine("  " + go.name + ": " + text.text.Replace("\n", " / "));
+                if (text != null && !string.IsNullOrEmpty(text.text.Trim('\n')))
+                    screen.AppendLine("  " + go.name + ": " + text.text.Trim('\n').Replace("\n", " / "));
                 else if (image != null && image.sprite != null)
                     screen.AppendLine("  " + go.name + ": [" + image.sprite.name + "]");
             }
-            var buttons = shown.Where(o => o.GetComponent<Selectable>() != null ? o.GetComponent<Selectable>().interactable : o.GetComponent<EventTrigger>() != null);
+            var sprites = shown.Select(o => o.GetComponent<SpriteRenderer>()).Where(r => r != null && r.sprite != null && r.color.a > 0 && r.transform.parent != null)
+                .GroupBy(r => r.transform.parent.gameObject).ToList();
+            Func<SpriteRenderer, string> name = r => "[" + r.sprite.name.Replace("(Clone)", string.Empty) + "]";
+            foreach (var window in sprites.Where(g => g.Key.GetComponentInChildren<SpriteMask>() != null))
+            {
+                var mask = window.Key.GetComponentInChildren<SpriteMask>();
+                screen.AppendLine("  " + window.Key.name + ": " + string.Join(" ", window.Where(mask.Shows).OrderByDescending(r => r.transform.localPosition.y).Select(name)));
+            }
+            foreach (var top in sprites.Where(g => g.Key.GetComponentInChildren<SpriteMask>() == null).GroupBy(g => name(g.OrderByDescending(r => r.sortingOrder).First())))
+                screen.AppendLine("  " + string.Join(" ", top.Select(g => g.Key.name)) + ": " + top.Key);
+            var buttons = shown.Skip(covered + 1).Where(o => o.GetComponent<Selectable>() != null ? o.GetComponent<Selectable>().interactable : o.GetComponent<EventTrigger>() != null);
             screen.AppendLine("tap: " + string.Join(" ", buttons.Select(o => "[" + o.name + "]")));
             return screen.ToString();
         }
