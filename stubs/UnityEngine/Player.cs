@@ -161,14 +161,18 @@ namespace UnityEngine
                     screen.AppendLine("  " + go.name + ": [" + image.sprite.name + "]");
             }
             var sprites = shown.Select(o => o.GetComponent<SpriteRenderer>()).Where(r => r != null && r.sprite != null && r.color.a > 0 && r.transform.parent != null)
-                .GroupBy(r => r.transform.parent.gameObject).ToList();
+                .GroupBy(r => r.transform.parent.gameObject);
             Func<SpriteRenderer, string> name = r => "[" + r.sprite.name.Replace("(Clone)", string.Empty) + "]";
-            foreach (var window in sprites.Where(g => g.Key.GetComponentInChildren<SpriteMask>() != null))
+            var unmasked = new List<IGrouping<GameObject, SpriteRenderer>>();
+            foreach (var group in sprites)
             {
-                var mask = window.Key.GetComponentInChildren<SpriteMask>();
-                screen.AppendLine("  " + window.Key.name + ": " + string.Join(" ", window.Where(mask.Shows).OrderByDescending(r => r.transform.localPosition.y).Select(name)));
+                var mask = group.Key.GetComponentInChildren<SpriteMask>();
+                if (mask == null)
+                    unmasked.Add(group);
+                else
+                    screen.AppendLine("  " + group.Key.name + ": " + string.Join(" ", group.Where(mask.Shows).OrderByDescending(r => r.transform.localPosition.y).Select(name)));
             }
-            foreach (var top in sprites.Where(g => g.Key.GetComponentInChildren<SpriteMask>() == null).GroupBy(g => name(g.OrderByDescending(r => r.sortingOrder).First())))
+            foreach (var top in unmasked.GroupBy(g => name(g.OrderByDescending(r => r.sortingOrder).First())))
                 screen.AppendLine("  " + string.Join(" ", top.Select(g => g.Key.name)) + ": " + top.Key);
             var buttons = shown.Skip(covered + 1).Where(o => o.GetComponent<Selectable>() != null ? o.GetComponent<Selectable>().interactable : o.GetComponent<EventTrigger>() != null);
             screen.AppendLine("tap: " + string.Join(" ", buttons.Select(o => "[" + o.name + "]")));
