@@ -190,10 +190,16 @@ namespace Tests
                 phone.Tap("Lines");
 
                 phone.Start();
-                phone.OpenMachine();
+                phone.OpenMachine(0, m => Reels(m, 1, 0, 1));
                 Assert.Equal("2", phone.Text("LinesValue"));
                 Assert.Equal("5", phone.Text("BetValue"));
                 Assert.Equal("10", phone.Text("TotalBetValue"));
+
+                // a tap on Lines while the winning lines blink leaves the selected lines lit
+                phone.Spin();
+                phone.Wait(5);
+                phone.Tap("Lines");
+                Assert.Contains("  Top Middle Bottom TopRight MiddleRight BottomRight: [payline_active]\n", phone.Screen);
             }
         }
 

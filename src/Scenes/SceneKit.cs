@@ -52,7 +52,11 @@ namespace Assets.Scenes
 
         public static void OnPointer(GameObject go, EventTriggerType type, UnityAction action)
         {
-            var trigger = go.GetComponent<EventTrigger>() ?? go.AddComponent<EventTrigger>();
+            var trigger = go.GetComponent<EventTrigger>();
+            if (trigger == null)
+            {
+                trigger = go.AddComponent<EventTrigger>();
+            }
             var entry = new EventTrigger.Entry { eventID = type };
             entry.callback.AddListener(data => action());
             trigger.triggers.Add(entry);

@@ -84,7 +84,7 @@ namespace UnityEngine
         }
     }
 
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         internal string type;
 
@@ -122,6 +122,11 @@ namespace UnityEngine
         public T GetStatic<T>(string fieldName)
         {
             return Call<T>(fieldName);
+        }
+
+        /// <summary>The stand-in holds no Java reference to let go of.</summary>
+        public void Dispose()
+        {
         }
     }
 

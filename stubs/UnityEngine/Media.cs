@@ -321,7 +321,7 @@ namespace UnityEngine
     }
 
     /// <summary>A web request: file:// URLs are read, anything else fails, as there is no network here.</summary>
-    public class WWW : IEnumerator
+    public class WWW : IEnumerator, IDisposable
     {
         public WWW(string url)
         {
@@ -370,6 +370,13 @@ namespace UnityEngine
 
         void IEnumerator.Reset()
         {
+        }
+
+        /// <summary>Lets go of what was downloaded.</summary>
+        public void Dispose()
+        {
+            bytes = null;
+            text = null;
         }
     }
 }

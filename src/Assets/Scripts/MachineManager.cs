@@ -187,7 +187,7 @@ public class MachineManager : MonoBehaviour
                     break;
                 }
             }
-            if (tmp == key.Length)
+            if (tmp == tier1.Length)
             {
                 _spinsWithoutTier1Win = 0;
                 Settings.Save("SpinsWithoutTier1Win", _spinsWithoutTier1Win);

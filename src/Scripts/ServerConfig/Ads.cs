@@ -62,10 +62,12 @@ namespace Assets.ServerConfig
 			if (!string.IsNullOrEmpty(www.error))
 			{
 				Debug.Log("Promoted app's icon can't be loaded: " + www.error);
+				www.Dispose();
 				yield break;
 			}
 
 			Texture2D texture = www.texture;
+			www.Dispose();
 			app.IconSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 			PromotedApp = app;
 			IsInitialized = true;

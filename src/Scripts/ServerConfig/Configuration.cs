@@ -54,6 +54,7 @@ namespace Assets.ServerConfig
 				IapsConfig.Instance.Load(root.Element("iaps"));
 				yield return Ads.Instance.Load(root.Element("ads"), www.url);
 			}
+			www.Dispose();
 		}
 
 		#endregion

@@ -57,24 +57,24 @@ namespace Assets.Scripts.MachineScene
             switch (payline)
             {
                 case Payline.Top:
-                    CoroutineTop = StartCoroutine(Top.Blink());
-                    CoroutineTopRight = StartCoroutine(TopRight.Blink());
+                    CoroutineTop = Top.StartCoroutine(Top.Blink());
+                    CoroutineTopRight = TopRight.StartCoroutine(TopRight.Blink());
                     break;
                 case Payline.Middle:
-                    CoroutineMiddle = StartCoroutine(Middle.Blink());
-                    CoroutineMiddleRight = StartCoroutine(MiddleRight.Blink());
+                    CoroutineMiddle = Middle.StartCoroutine(Middle.Blink());
+                    CoroutineMiddleRight = MiddleRight.StartCoroutine(MiddleRight.Blink());
                     break;
                 case Payline.Bottom:
-                    CoroutineBottom = StartCoroutine(Bottom.Blink());
-                    CoroutineBottomRight = StartCoroutine(BottomRight.Blink());
+                    CoroutineBottom = Bottom.StartCoroutine(Bottom.Blink());
+                    CoroutineBottomRight = BottomRight.StartCoroutine(BottomRight.Blink());
                     break;
                 case Payline.TopCross:
-                    CoroutineTopCross = StartCoroutine(TopCross.Blink());
-                    CoroutineTopCrossRight = StartCoroutine(TopCrossRight.Blink());
+                    CoroutineTopCross = TopCross.StartCoroutine(TopCross.Blink());
+                    CoroutineTopCrossRight = TopCrossRight.StartCoroutine(TopCrossRight.Blink());
                     break;
                 case Payline.BottomCross:
-                    CoroutineBottomCross = StartCoroutine(BottomCross.Blink());
-                    CoroutineBottomCrossRight = StartCoroutine(BottomCrossRight.Blink());
+                    CoroutineBottomCross = BottomCross.StartCoroutine(BottomCross.Blink());
+                    CoroutineBottomCrossRight = BottomCrossRight.StartCoroutine(BottomCrossRight.Blink());
                     break;
             }
         }

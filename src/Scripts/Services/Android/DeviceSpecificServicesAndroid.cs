@@ -26,6 +26,7 @@ namespace Assets.Services.Android
 			if (androidPlugin != null)
 			{
 				androidPlugin.CallStatic("OpenWebsite", url);
+				androidPlugin.Dispose();
 			}
 		}
 
@@ -49,6 +50,7 @@ namespace Assets.Services.Android
 
 				Debug.Log("Review store: " + store);
 				androidPlugin.CallStatic("Review", store);
+				androidPlugin.Dispose();
 			}
 		}
 
@@ -64,6 +66,7 @@ namespace Assets.Services.Android
 			{
 				string text = GetSupportEmailBody();
 				androidPlugin.CallStatic("SendEmail", recipient, subject, text);
+				androidPlugin.Dispose();
 			}
 		}
 
@@ -175,6 +178,7 @@ namespace Assets.Services.Android
 
 				text = text + " " + appItemUrl;
 				androidPlugin.CallStatic("Share", subject, text);
+				androidPlugin.Dispose();
 			}
 		}
 
