@@ -37,7 +37,7 @@ public class Reel : MonoBehaviour
     private int _stageSkip;
     private int _nextItem;
     private int _previousItem;
-    private int _ddd;
+    private int _stageSkipUpdates;
 
     void Start()
     {
@@ -167,7 +167,7 @@ public class Reel : MonoBehaviour
         _stageSkip = 0;
         _nextItem = 0;
         _previousItem = 0;
-        _ddd = 0;
+        _stageSkipUpdates = 0;
         _isSpinning = true;
     }
 
@@ -253,7 +253,7 @@ public class Reel : MonoBehaviour
             {
                 indexes[4 - _stageSkip + i] = _nextItem - (_stageSkip - 1) + i;
             }
-            _ddd += 1;
+            _stageSkipUpdates += 1;
         }
         else
         {
