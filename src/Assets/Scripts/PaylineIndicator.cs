@@ -15,28 +15,28 @@ public class PaylineIndicator : MonoBehaviour
     {
         // add background
         activeGo = new GameObject("Background");
-        var go = activeGo.AddComponent<SpriteRenderer>();
-        go.sprite = Instantiate(Background);
-        go.sortingLayerName = "Machine";
-        go.sortingOrder = 3;
+        var spriteRenderer = activeGo.AddComponent<SpriteRenderer>();
+        spriteRenderer.sprite = Instantiate(Background);
+        spriteRenderer.sortingLayerName = "Machine";
+        spriteRenderer.sortingOrder = 3;
         activeGo.transform.SetParent(transform);
         activeGo.transform.localPosition = new Vector3(0, 0);
 
         // add active sprite
         activeGo = new GameObject("Active");
-        go = activeGo.AddComponent<SpriteRenderer>();
-        go.sprite = Instantiate(ActiveSprite);
-        go.sortingLayerName = "Machine";
-        go.sortingOrder = 5;
+        spriteRenderer = activeGo.AddComponent<SpriteRenderer>();
+        spriteRenderer.sprite = Instantiate(ActiveSprite);
+        spriteRenderer.sortingLayerName = "Machine";
+        spriteRenderer.sortingOrder = 5;
         activeGo.transform.SetParent(transform);
         activeGo.transform.localPosition = new Vector3(0, 0);
 
         // add inactive sprite
         var deactiveGo = new GameObject("Inactive");
-        go = deactiveGo.AddComponent<SpriteRenderer>();
-        go.sprite = Instantiate(InactiveSprite);
-        go.sortingLayerName = "Machine";
-        go.sortingOrder = 4;
+        spriteRenderer = deactiveGo.AddComponent<SpriteRenderer>();
+        spriteRenderer.sprite = Instantiate(InactiveSprite);
+        spriteRenderer.sortingLayerName = "Machine";
+        spriteRenderer.sortingOrder = 4;
         deactiveGo.transform.SetParent(transform);
         deactiveGo.transform.localPosition = new Vector3(0, 0);
     }
